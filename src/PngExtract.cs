@@ -54,7 +54,7 @@ class PngExtract {
                       " to 0x" + iEnd.ToString("x").ToUpper() +
                       "." + ext;
       Console.WriteLine("Extracting: " + toFile);
-      File.WriteAllBytes(path + @"\" + toFile, result);
+      File.WriteAllBytes(Path.Combine(path, toFile), result);
     }
   }
 
